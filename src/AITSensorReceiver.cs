@@ -1,0 +1,18 @@
+/*
+ * Forwards each press to the Main Camera's handler, identifying the sensor by its object's name.
+ */
+using UnityEngine;
+
+public class AITSensorReceiver : MonoBehaviour {
+	TestAITSensorController SControl;
+	void Start () {
+	
+		SControl=GameObject.Find("Main Camera").GetComponent<TestAITSensorController>();
+	}
+	
+	public void OnPress () {
+		
+		string goName = gameObject.name;
+		SControl.SharedHandler(goName);
+	}
+}
