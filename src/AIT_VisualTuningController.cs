@@ -885,13 +885,14 @@ public class AIT_VisualTuningController : MonoBehaviour
     }
 
     /// <summary>
-    /// Mounts a new spoiler model from SpoilersModels/sp{_sp_id} at spoiler_position, or at
+    /// Replaces the mounted spoiler with a new model from SpoilersModels/sp{_sp_id} at spoiler_position, or at
     /// spoiler_position_kit02 when that exists and CurrentKit is 2 or more. Its scale as loaded
     /// becomes the base for ChangeSpoilerScales.
     /// </summary>
     public void ChangeSpoiler(int _sp_id) {
         SpoilerPosition = RecursiveFindTransform("spoiler_position");
         SpoilerPositionKit2 = RecursiveFindTransform("spoiler_position_kit02");
+        if (SpoilerModel != null) Destroy(SpoilerModel);
         SpoilerModel = (GameObject)Instantiate(Resources.Load("SpoilersModels/sp" + _sp_id));
         SpoilerModel.transform.parent = (SpoilerPositionKit2 == null) ? SpoilerPosition : (CurrentKit < 2) ? SpoilerPosition : SpoilerPositionKit2;
         SpoilerModel.transform.localPosition = new Vector3(0f, 0f, 0f);
