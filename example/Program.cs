@@ -147,7 +147,7 @@ public static class Program
 		cars[0].RenderC.SetCameraMode(-1);
 		cars[0].transform.eulerAngles = new Vector3(0, 30, 0);
 		Engine.Step(0.02f);
-		Show("player turned 30: yaw, FL tire shown", cams.yawAngle + ", " + cars[0].transform.FindChild("wheels_kit_standart/wheelFL") + cars[0].RenderC.RecursiveFindTransform("TireFL").gameObject.activeSelf);
+		Show("player turned 30: yaw, FL tire shown", cams.yawAngle + ", " + cars[0].RenderC.RecursiveFindTransform("TireFL").gameObject.activeSelf);
 
 		Job(7, "steer trigger");
 		car = Scenes.Car("Player", false, Vector3.zero);
@@ -205,8 +205,9 @@ public static class Program
 		foreach (string arrow in new[] { "ArrowLeft", "ArrowLeftDist", "ArrowRight", "ArrowRightDist" })
 		{
 			GameObject.Find(arrow).SendMessage("OnPress");
+			Steps(10, 0.1f);
 			GameObject.Find(arrow).SendMessage("OnPress");
-			Show(arrow + " pressed and released: distance, mass", garage.Suspension.SuspensionDistLabel.text + ", " + garage.Suspension.MassPointLabel.text);
+			Show(arrow + " held 1 s: distance, mass", garage.Suspension.SuspensionDistLabel.text + ", " + garage.Suspension.MassPointLabel.text);
 		}
 
 		Job(14, "spoiler shop");
@@ -228,10 +229,12 @@ public static class Program
 		shop.SpoilersSwitchSetLeft();
 		shop.SpoilersSwitchSetLeft();
 		Show("set 3: name, parameters shown", shop.CurSetNameLabel.text + ", " + shop.ParametersRoot.activeSelf);
+		shop.SpoilersSwitchSetLeft();
 		shop.ItemReleaseHandler(3);
 		shop.SpoilersBuy();
 		SpoilerInfo saved = Configuration.GetSpoilers(Configuration.CheckSpoiler("Player"));
 		Show("bought: id, length, height, old label", saved.ResId + ", " + saved.LengthAdjust + ", " + saved.HeightAdjust + ", " + shop.OldSpoilerLabel.text);
+		shop.SpoilersSwitchSetRight();
 		shop.ItemReleaseHandler(4);
 		shop.SpoilersReturnOld();
 		Show("return old: set, length", shop.CurSetNameLabel.text + ", " + shop.LengthPercent.text);

@@ -145,7 +145,9 @@ public static class Scenes
 
 	static UIScrollBar Bar(Transform parent, string name)
 	{
-		return Child(parent, name, Vector3.zero, typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		UIScrollBar bar = Child(parent, name, Vector3.zero, typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+		bar.scrollValue = 0.5f;
+		return bar;
 	}
 
 	public static SpoilerGroup[] SpoilerDatabase()
