@@ -353,7 +353,7 @@ public static class Program
 			tuning.Suspension = new SuspensionInfo { SuspensionDistance = 0.25f, MassPointPercent = 1 };
 			cars = Race();
 			AIT_VisualTuningController tun = cars[0].VisTunC;
-			Show("player kit, body material, body colour", tun.BodyKitsGO.Length + " kit(s) kept: " + tun.BodyKitsGO[0].name + ", "
+			Show("player kit kept, body material, body colour", Kept(tun.BodyKitsGO) + ", "
 				+ tun.GetCurrentBody().renderer.material.name + ", " + tun.GetCurrentBody().renderer.material.color);
 			Show("front-left wheel at", tun.RecursiveFindTransform("wheelFL").localPosition);
 			Transform disk = tun.DisksGO[0].transform;
@@ -371,8 +371,7 @@ public static class Program
 			Steps(150, 0.02f);
 			Show("ride height raised to 1: body y", tun.BodyContainer.localPosition.y);
 			AIT_VisualTuningController rivalTun = cars[1].VisTunC;
-			Show("rival colour, kit, neon kept, restart data", rivalTun.GetCurrentBody().renderer.material.color + ", " + rivalTun.BodyKitsGO.Length
-				+ " kit(s) kept: " + (rivalTun.BodyKitsGO[0] ? rivalTun.BodyKitsGO[0].name : rivalTun.BodyKitsGO[1].name) + ", " + (rivalTun.NeonParent != null) + ", "
+			Show("rival colour, kit kept, neon kept, restart data", rivalTun.GetCurrentBody().renderer.material.color + ", " + Kept(rivalTun.BodyKitsGO) + ", " + (rivalTun.NeonParent != null) + ", "
 				+ StaticRaceController.AR_RivalData.ColorN + "/" + StaticRaceController.AR_RivalData.BodyKitN);
 			Show("rival minor reflection objects", rivalTun.ReflectionObjects.FindAll(o => o.MinorObject).Count + " of " + rivalTun.ReflectionObjects.Count);
 		}
@@ -407,6 +406,11 @@ public static class Program
 		int n = t.name.StartsWith(prefix) && t.name.EndsWith(name) ? 1 : 0;
 		foreach (Transform c in t) n += CountNamed(c, name, prefix);
 		return n;
+	}
+
+	static string Kept(Transform[] kits)
+	{
+		return string.Join("/", Array.ConvertAll(Array.FindAll(kits, k => k != null), k => k.name));
 	}
 
 	static bool Shown(AIT_SharedRefs car, string name)
