@@ -24,17 +24,6 @@ public static class Program
 		for (int i = 0; i < count; i++) Engine.Step(dt);
 	}
 
-	/// <summary>A race scene with the player and one rival 3 units aside and 10 ahead.</summary>
-	static AIT_SharedRefs[] Race()
-	{
-		Scenes.MainCamera();
-		AIT_SharedRefs player = Scenes.Car("Player", false, Vector3.zero);
-		AIT_SharedRefs rival = Scenes.Car("Rival", true, new Vector3(3, 0, 10));
-		Scenes.Race(player, rival);
-		Engine.Step(0.02f);
-		return new[] { player, rival };
-	}
-
 	public static void Main()
 	{
 		Job(1, "sensor buttons");
@@ -108,7 +97,7 @@ public static class Program
 		Show("blob position, forward, up", blob.position + ", " + blob.forward + ", " + blob.up);
 
 		Job(6, "car cameras");
-		AIT_SharedRefs[] cars = Race();
+		AIT_SharedRefs[] cars = Scenes.PlayerAndRival();
 		CarCameras cams = GameObject.Find("Main Camera").GetComponent<CarCameras>();
 		Transform camTF = cams.transform;
 		Show("chase camera position", camTF.position);
@@ -280,7 +269,7 @@ public static class Program
 		{
 			Job(16, "render controller at quality " + quality);
 			Configuration.Data.GraphicsQualityLevel = quality;
-			cars = Race();
+			cars = Scenes.PlayerAndRival();
 			AIT_RenderController render = cars[0].RenderC;
 			Material bodyMat = cars[0].VisTunC.GetCurrentBody().renderer.material;
 			Show("shadow projector, flares shown, body reflection", (CountNamed(cars[0].transform, "ShadowProjector(Clone)", "") > 0) + ", "
@@ -351,7 +340,7 @@ public static class Program
 			tuning.Spoiler = new SpoilerInfo { ResId = 2, LengthAdjust = 0.25f, HeightAdjust = -0.1f };
 			tuning.Neon = new NeonInfo { ResId = 2, LampColor = new Color(0, 1, 1), Flicker = 1.5f };
 			tuning.Suspension = new SuspensionInfo { SuspensionDistance = 0.25f, MassPointPercent = 1 };
-			cars = Race();
+			cars = Scenes.PlayerAndRival();
 			AIT_VisualTuningController tun = cars[0].VisTunC;
 			Show("player kit kept, body material, body colour", Kept(tun.BodyKitsGO) + ", "
 				+ tun.GetCurrentBody().renderer.material.name + ", " + tun.GetCurrentBody().renderer.material.color);

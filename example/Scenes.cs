@@ -138,6 +138,17 @@ public static class Scenes
 		return race;
 	}
 
+	/// <summary>A race scene with the player at the origin and one rival 3 units aside and 10 ahead, started.</summary>
+	public static AIT_SharedRefs[] PlayerAndRival()
+	{
+		MainCamera();
+		AIT_SharedRefs player = Car("Player", false, Vector3.zero);
+		AIT_SharedRefs rival = Car("Rival", true, new Vector3(3, 0, 10));
+		Race(player, rival);
+		Engine.Step(0.02f);
+		return new[] { player, rival };
+	}
+
 	static UILabel Label(Transform parent, string name)
 	{
 		return Child(parent, name, Vector3.zero, typeof(UILabel)).GetComponent<UILabel>();

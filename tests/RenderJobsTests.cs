@@ -9,17 +9,6 @@ using Xunit;
 
 public class RenderJobsTests
 {
-	/// <summary>A race scene with the player and one rival 3 units aside and 10 ahead.</summary>
-	static AIT_SharedRefs[] Race()
-	{
-		Scenes.MainCamera();
-		AIT_SharedRefs player = Scenes.Car("Player", false, Vector3.zero);
-		AIT_SharedRefs rival = Scenes.Car("Rival", true, new Vector3(3, 0, 10));
-		Scenes.Race(player, rival);
-		Engine.Step(0.02f);
-		return new[] { player, rival };
-	}
-
 	static void Steps(int count, float dt)
 	{
 		for (int i = 0; i < count; i++) Engine.Step(dt);
@@ -63,7 +52,7 @@ public class RenderJobsTests
 	{
 		Scenes.Reset();
 		Configuration.Data.GraphicsQualityLevel = quality;
-		AIT_SharedRefs[] cars = Race();
+		AIT_SharedRefs[] cars = Scenes.PlayerAndRival();
 		Assert.Equal(full, CountNamed(cars[0].transform, "ShadowProjector(Clone)") > 0);
 		Assert.Equal(full, cars[0].transform.FindChild("Body").FindChild("LensLights").gameObject.activeSelf);
 		foreach (AIT_SharedRefs car in cars)
@@ -87,7 +76,7 @@ public class RenderJobsTests
 			new PaintInfo { _Color = new Color(0.4f, 0.4f, 0.4f), MatType = PaintMaterialTypeE.Matt } };
 		tuning.Spoiler = new SpoilerInfo { ResId = 2, LengthAdjust = 0.25f, HeightAdjust = -0.1f };
 		tuning.Neon = new NeonInfo { ResId = 2, LampColor = new Color(0, 1, 1), Flicker = 1.5f };
-		AIT_SharedRefs[] cars = Race();
+		AIT_SharedRefs[] cars = Scenes.PlayerAndRival();
 		AIT_VisualTuningController tun = cars[0].VisTunC, rival = cars[1].VisTunC;
 		Material body = tun.GetCurrentBody().renderer.material;
 		Assert.Equal("kit01_body PaintMetallic", tun.GetCurrentBody().name + " " + body.name);
@@ -114,7 +103,7 @@ public class RenderJobsTests
 	public void YawBand_PicksCameraMode(float yaw, string shown)
 	{
 		Scenes.Reset();
-		AIT_SharedRefs player = Race()[0];
+		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SetCameraMode(-1);
 		player.RenderC.SetYawAngle(yaw);
 		AIT_VisualTuningController tun = player.VisTunC;
@@ -126,7 +115,7 @@ public class RenderJobsTests
 	public void YawAngle_IgnoredUntilCameraModeSet()
 	{
 		Scenes.Reset();
-		AIT_SharedRefs player = Race()[0];
+		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SetYawAngle(3);
 		Assert.Equal("111", Shown(player, "TireFL", "TireFR", "FrontElements"));
 	}
@@ -135,7 +124,7 @@ public class RenderJobsTests
 	public void Rival_HidesDetailBeyondThirtyUnits()
 	{
 		Scenes.Reset();
-		AIT_SharedRefs rival = Race()[1];
+		AIT_SharedRefs rival = Scenes.PlayerAndRival()[1];
 		rival.transform.position = new Vector3(0, 0, 30.5f);
 		Engine.Step(0.02f);
 		Assert.Equal("000", Shown(rival, "driver", "FrontElements", "Brake"));
@@ -152,7 +141,7 @@ public class RenderJobsTests
 	{
 		Scenes.Reset();
 		Configuration.Data.GraphicsQualityLevel = quality;
-		AIT_SharedRefs player = Race()[0];
+		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SwitchBurnoutPaticles(true);
 		player.RenderC.SetBurnoutParticlesIntensity(2);
 		ParticleSystem[] burn = Particles(player, "Burnout");
@@ -168,7 +157,7 @@ public class RenderJobsTests
 	public void BurnoutHideMode_StopsOneSlotAndGatesRates(int mode, string emitting, string rates)
 	{
 		Scenes.Reset();
-		AIT_SharedRefs player = Race()[0];
+		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SwitchBurnoutPaticles(true);
 		player.RenderC.SetBurnoutParticlesIntensity(2);
 		player.RenderC.SetBurnoutHideMode(mode);
@@ -182,7 +171,7 @@ public class RenderJobsTests
 	public void BurnoutOff_HidesObjectsAfterThreeSeconds()
 	{
 		Scenes.Reset();
-		AIT_SharedRefs player = Race()[0];
+		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SwitchBurnoutPaticles(true);
 		player.RenderC.SwitchBurnoutPaticles(false);
 		ParticleSystem[] burn = Particles(player, "Burnout");
@@ -200,7 +189,7 @@ public class RenderJobsTests
 	{
 		Scenes.Reset();
 		Configuration.Data.GraphicsQualityLevel = quality;
-		AIT_SharedRefs player = Race()[0];
+		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SetDriftParticlesRate(30);
 		Assert.Equal(rate, Particles(player, "DriftParticles(Clone)")[0].emissionRate);
 	}
@@ -209,7 +198,7 @@ public class RenderJobsTests
 	public void RecursiveFind_MissReturnsNull()
 	{
 		Scenes.Reset();
-		Assert.Null(Race()[0].RenderC.RecursiveFindTransform("NoSuchPart"));
+		Assert.Null(Scenes.PlayerAndRival()[0].RenderC.RecursiveFindTransform("NoSuchPart"));
 	}
 
 	[Theory]
@@ -219,7 +208,7 @@ public class RenderJobsTests
 	{
 		Scenes.Reset();
 		Configuration.GetTuning("Player").Disks = new DefWheelData { DiskID = 3, Profile = profile };
-		AIT_VisualTuningController tun = Race()[0].VisTunC;
+		AIT_VisualTuningController tun = Scenes.PlayerAndRival()[0].VisTunC;
 		Transform disk = tun.DisksGO[0].transform;
 		Assert.Equal("Disk Disk03 Tire" + (profile + 1), disk.name + " " + disk.GetComponent<MeshFilter>().mesh.name + " " + tun.WheelsGO[0].GetComponent<MeshFilter>().mesh.name);
 		Assert.Equal(x, disk.localScale.x, 4);
@@ -253,7 +242,7 @@ public class RenderJobsTests
 	{
 		Scenes.Reset();
 		Configuration.GetTuning("Player").Suspension = new SuspensionInfo { SuspensionDistance = dist, MassPointPercent = 1 };
-		AIT_VisualTuningController tun = Race()[0].VisTunC;
+		AIT_VisualTuningController tun = Scenes.PlayerAndRival()[0].VisTunC;
 		Assert.Equal(height, tun.BodyContainer.localPosition.y, 4);
 		Assert.Equal(tilt, tun.BodyContainer.eulerAngles.x, 4);
 	}
@@ -263,7 +252,7 @@ public class RenderJobsTests
 	{
 		Scenes.Reset();
 		Configuration.GetTuning("Player").Suspension = new SuspensionInfo { SuspensionDistance = 0.75f, MassPointPercent = 0.5f };
-		AIT_VisualTuningController tun = Race()[0].VisTunC;
+		AIT_VisualTuningController tun = Scenes.PlayerAndRival()[0].VisTunC;
 		tun.OverrideUserSuspensionDistance(1);
 		Steps(25, 0.02f);
 		Assert.Equal(0.07f, tun.BodyContainer.localPosition.y, 4);
@@ -276,7 +265,7 @@ public class RenderJobsTests
 	{
 		Scenes.Reset();
 		Configuration.GetTuning("Player").Neon = new NeonInfo { ResId = 2, LampColor = new Color(0, 1, 1), Flicker = 1.5f };
-		AIT_VisualTuningController tun = Race()[0].VisTunC;
+		AIT_VisualTuningController tun = Scenes.PlayerAndRival()[0].VisTunC;
 		Assert.Equal("Lamp2", tun.NeonRenders[0].material.GetTexture("_MainTex").name);
 		Steps(3, 0.25f);
 		Assert.Equal(0.8f * (1 - 0.77f / 1.5f), tun.NeonColor.a, 4);
@@ -289,7 +278,7 @@ public class RenderJobsTests
 	public void Rival_WithoutRestart_StoresItsPick()
 	{
 		Scenes.Reset();
-		AIT_VisualTuningController rival = Race()[1].VisTunC;
+		AIT_VisualTuningController rival = Scenes.PlayerAndRival()[1].VisTunC;
 		AfterRestartRivalData data = StaticRaceController.AR_RivalData;
 		Color[] colors = GameObject.Find("MenuController").GetComponent<MenuController>().StandartRivalColors;
 		Assert.Equal(colors[data.ColorN], rival.GetCurrentBody().renderer.material.color);
