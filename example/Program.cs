@@ -19,11 +19,6 @@ public static class Program
 		Console.WriteLine("   " + what + ": " + value);
 	}
 
-	static void Steps(int count, float dt)
-	{
-		for (int i = 0; i < count; i++) Engine.Step(dt);
-	}
-
 	public static void Main()
 	{
 		Job(1, "sensor buttons");
@@ -31,31 +26,23 @@ public static class Program
 		foreach (string button in new[] { "GasPedal", "BrakePedal", "LeftSteerArrow", "RightSteerArrow", "ReloadLevel" })
 			new GameObject(button, typeof(AITSensorReceiver));
 		Engine.Step(0.1f);
-		GameObject.Find("GasPedal").SendMessage("OnPress");
-		GameObject.Find("RightSteerArrow").SendMessage("OnPress");
-		Steps(5, 0.1f);
+		Scenes.Press("GasPedal", "RightSteerArrow");
+		Scenes.Steps(5, 0.1f);
 		Show("gas and right held 0.5 s: Accel, Steer", sensors.Accel + ", " + sensors.Steer);
-		GameObject.Find("GasPedal").SendMessage("OnPress");
-		GameObject.Find("RightSteerArrow").SendMessage("OnPress");
-		GameObject.Find("BrakePedal").SendMessage("OnPress");
-		GameObject.Find("LeftSteerArrow").SendMessage("OnPress");
-		Steps(10, 0.1f);
+		Scenes.Press("GasPedal", "RightSteerArrow", "BrakePedal", "LeftSteerArrow");
+		Scenes.Steps(10, 0.1f);
 		Show("brake and left held 1 s: Accel, Steer (clamped)", sensors.Accel + ", " + sensors.Steer);
-		GameObject.Find("BrakePedal").SendMessage("OnPress");
-		GameObject.Find("LeftSteerArrow").SendMessage("OnPress");
-		Steps(3, 0.1f);
+		Scenes.Press("BrakePedal", "LeftSteerArrow");
+		Scenes.Steps(3, 0.1f);
 		Show("released 0.3 s: Accel, Steer", sensors.Accel + ", " + sensors.Steer);
 		Show("FPS counter on", GameObject.Find("Advanced FPS Counter").GetComponent<CodeStage.AdvancedFPSCounter.AFPSCounter>().enabled);
-		GameObject.Find("ReloadLevel").SendMessage("OnPress");
+		Scenes.Press("ReloadLevel");
 		Show("reload: level loaded, FPS counter on", Application.loadedLevel + ", " + GameObject.Find("Advanced FPS Counter").GetComponent<CodeStage.AdvancedFPSCounter.AFPSCounter>().enabled);
 
 		Job(2, "road fork trigger");
-		Scenes.MainCamera();
-		AIT_SharedRefs car = Scenes.Car("Player", false, Vector3.zero);
-		AIT_CrossroadController crossroad = new GameObject("Crossroad", typeof(AIT_CrossroadController)).GetComponent<AIT_CrossroadController>();
-		AIT_WayFork fork = new GameObject("Fork1", typeof(BoxCollider), typeof(AIT_WayFork)).GetComponent<AIT_WayFork>();
-		fork.CrossroadCntrl = crossroad;
-		Engine.Step(0.02f);
+		AIT_SharedRefs car;
+		AIT_CrossroadController crossroad;
+		AIT_WayFork fork = Scenes.Fork(out car, out crossroad);
 		Collider carCollider = car.transform.FindChild("Collider").GetComponent<BoxCollider>();
 		fork.gameObject.SendMessage("OnTriggerEnter", carCollider);
 		Show("along: car's fork, cars in crossroad", GameObject.Find("Main Camera").GetComponent<AIT_PathDatabase>().CarForks[car.transform].name + ", " + crossroad.Cars.Count);
@@ -83,7 +70,6 @@ public static class Program
 		Engine.Step(0.02f);
 		Show("gear with ShiftUp still held", axis.drivetrain.gear);
 		Input.ButtonsDown.Add("ShiftDown");
-		Input.ButtonsDown.Add("ShiftDown");
 		Engine.Step(0.02f);
 		Show("gear after ShiftDown", axis.drivetrain.gear);
 
@@ -109,7 +95,7 @@ public static class Program
 		Engine.Step(0.02f);
 		Input.MouseButtons[0] = false;
 		Input.Axes["Mouse ScrollWheel"] = 1;
-		Steps(50, 0.02f);
+		Scenes.Steps(50, 0.02f);
 		Show("orbit after drag, wheel and inertia: distance, position", cams.distance + ", " + camTF.position);
 		Input.Axes["Mouse ScrollWheel"] = 0;
 		cams.SetCamera(1);
@@ -164,55 +150,51 @@ public static class Program
 
 		Job(9, "test scene loader");
 		new GameObject("Loader", typeof(TestLoadScene));
-		Steps(99, 0.1f);
+		Scenes.Steps(99, 0.1f);
 		Show("level after 9.9 s", Application.loadedLevel);
-		Steps(2, 0.1f);
+		Scenes.Steps(2, 0.1f);
 		Show("level after 10.1 s", Application.loadedLevel);
 
 		Job(10, "slider release");
 		new GameObject("Slider", typeof(UISliderEventReceiver)).SendMessage("OnRelease");
 
 		Job(11, "spoiler row release");
-		cars = GarageScene();
-		GarageInterfaceController garage = GameObject.Find("GarageInterface").GetComponent<GarageInterfaceController>();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSpoilers");
 		garage.Spoilers.ListGrid.transform.GetChild(2).FindChild("Background").gameObject.SendMessage("ReleaseItem");
-		Show("row 3 colour, spoiler mounted", garage.Spoilers.ListGrid.transform.GetChild(2).FindChild("Background").GetComponent<UISprite>().color + ", " + cars[0].VisTunC.RecursiveFindTransform("sp3(Clone)"));
+		Show("row 3 colour, spoiler mounted", garage.Spoilers.ListGrid.transform.GetChild(2).FindChild("Background").GetComponent<UISprite>().color + ", " + garage.Car.VisTunC.RecursiveFindTransform("sp3(Clone)"));
 
 		Job(12, "suspension scroll forwards");
-		GarageScene();
-		garage = GameObject.Find("GarageInterface").GetComponent<GarageInterfaceController>();
+		garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSuspension");
 		garage.Suspension.SuspDistScrollBar.scrollValue = 1;
 		garage.Suspension.SuspDistScrollBar.gameObject.SendMessage("OnDrag");
 		Show("bar at 1 after drag: label", garage.Suspension.SuspensionDistLabel.text);
 
 		Job(13, "suspension arrows");
-		GarageScene();
-		garage = GameObject.Find("GarageInterface").GetComponent<GarageInterfaceController>();
+		garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSuspension");
 		foreach (string arrow in new[] { "ArrowLeft", "ArrowLeftDist", "ArrowRight", "ArrowRightDist" })
 		{
-			GameObject.Find(arrow).SendMessage("OnPress");
-			Steps(10, 0.1f);
-			GameObject.Find(arrow).SendMessage("OnPress");
+			Scenes.Press(arrow);
+			Scenes.Steps(10, 0.1f);
+			Scenes.Press(arrow);
 			Show(arrow + " held 1 s: distance, mass", garage.Suspension.SuspensionDistLabel.text + ", " + garage.Suspension.MassPointLabel.text);
 		}
 
 		Job(14, "spoiler shop");
-		cars = GarageScene();
-		garage = GameObject.Find("GarageInterface").GetComponent<GarageInterfaceController>();
+		garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
 		Show("open: set, rows, panel stretched", shop.CurSetNameLabel.text + ", " + shop.ListGrid.transform.childCount + ", " + garage.PanelStretched);
 		shop.ItemReleaseHandler(3);
 		Show("select Wing: parameters shown, percents", shop.ParametersRoot.activeSelf + ", " + shop.LengthPercent.text + " " + shop.HeightPercent.text);
 		shop.SetPressSliderArrows(2);
-		Steps(10, 0.1f);
+		Scenes.Steps(10, 0.1f);
 		shop.SetPressSliderArrows(2);
 		shop.SetPressSliderArrows(1);
 		shop.SetPressSliderArrows(1);
-		Show("length held 1 s and released, height tapped", shop.LengthPercent.text + " " + shop.HeightPercent.text + ", spoiler scale " + cars[0].VisTunC.RecursiveFindTransform("sp3(Clone)").localScale);
+		Show("length held 1 s and released, height tapped", shop.LengthPercent.text + " " + shop.HeightPercent.text + ", spoiler scale " + garage.Car.VisTunC.RecursiveFindTransform("sp3(Clone)").localScale);
 		shop.SpoilersSwitchSetRight();
 		Show("set 1: name, rows, parameters shown", shop.CurSetNameLabel.text + ", " + shop.ListGrid.transform.childCount + ", " + shop.ParametersRoot.activeSelf);
 		shop.SpoilersSwitchSetLeft();
@@ -239,20 +221,19 @@ public static class Program
 		}
 		shop.Unload();
 		Show("unload: rows, root shown, panel stretched", shop.ListGrid.transform.childCount + ", " + shop.Root.activeSelf + ", " + garage.PanelStretched);
-		Show("spoiler models on the car", CountNamed(cars[0].transform, "(Clone)", "sp"));
+		Show("spoiler models on the car", CountNamed(garage.Car.transform, "(Clone)", "sp"));
 
 		Job(15, "suspension screen");
-		cars = GarageScene();
-		garage = GameObject.Find("GarageInterface").GetComponent<GarageInterfaceController>();
+		garage = Scenes.GarageScene();
 		SuspensionInterface susp = garage.Suspension;
 		garage.gameObject.SendMessage("ShowSuspension");
 		Show("open with none: old label, distance, mass", susp.OldParametersLabel.text + ", " + susp.SuspensionDistLabel.text + ", " + susp.MassPointLabel.text);
 		susp.SetPressSliderArrows(3);
-		Steps(8, 0.1f);
+		Scenes.Steps(8, 0.1f);
 		susp.SetPressSliderArrows(3);
 		susp.SetPressSliderArrows(2);
 		susp.SetPressSliderArrows(2);
-		Show("height held 0.8 s, mass tapped", susp.SuspensionDistLabel.text + ", " + susp.MassPointLabel.text + ", body at " + cars[0].transform.FindChild("Body").localPosition);
+		Show("height held 0.8 s, mass tapped", susp.SuspensionDistLabel.text + ", " + susp.MassPointLabel.text + ", body at " + garage.Car.transform.FindChild("Body").localPosition);
 		susp.SuspensionInstall();
 		Show("install: old label", susp.OldParametersLabel.text);
 		susp.SuspensionInstall();
@@ -280,31 +261,31 @@ public static class Program
 			Show("nitro on", cars[0].VisTunC.ExhaustsParent.FindChild("ExhaustNitro(Clone)").particleEmitter.emit);
 			render.SwitchBurnoutPaticles(true);
 			render.SetBurnoutParticlesIntensity(2);
-			ParticleSystem[] burn = Particles(cars[0], "Burnout"), smoke = Particles(cars[0], "TireSmoke");
+			ParticleSystem[] burn = Scenes.Particles(cars[0], "Burnout"), smoke = Scenes.Particles(cars[0], "TireSmoke");
 			Show("burnout 2: burnout rates, smoke rates", burn[0].emissionRate + "/" + burn[1].emissionRate + ", " + smoke[0].emissionRate + "/" + smoke[1].emissionRate);
 			render.SetBurnoutHideMode(1);
 			render.SetBurnoutParticlesIntensity(1);
 			Show("hide mode 1: emitting, rates", burn[0].enableEmission + "/" + burn[1].enableEmission + ", " + burn[0].emissionRate + "/" + burn[1].emissionRate);
 			render.SwitchBurnoutPaticles(false);
-			Steps(100, 0.02f);
+			Scenes.Steps(100, 0.02f);
 			Show("burnout off 2 s: shown", burn[1].gameObject.activeSelf);
-			Steps(60, 0.02f);
+			Scenes.Steps(60, 0.02f);
 			Show("burnout off 3.2 s: shown", burn[1].gameObject.activeSelf);
 			render.SwitchDustParticles(true);
-			Show("dust emitting", Particles(cars[0], "DustParticles(Clone)")[0].enableEmission);
+			Show("dust emitting", Scenes.Particles(cars[0], "DustParticles(Clone)")[0].enableEmission);
 			render.SwitchDriftParticles(true);
 			render.SetDriftParticlesRate(30);
-			Show("drift angle 30 rate", Particles(cars[0], "DriftParticles(Clone)")[0].emissionRate);
+			Show("drift angle 30 rate", Scenes.Particles(cars[0], "DriftParticles(Clone)")[0].emissionRate);
 			Transform cam = GameObject.Find("Main Camera").transform;
 			cam.GetComponent<CarCameras>().enabled = false;
 			cam.position = new Vector3(-0.7f, 1, 15);
 			cam.eulerAngles = new Vector3(0, 180, 0);
-			Steps(6, 0.02f);
+			Scenes.Steps(6, 0.02f);
 			LensFlare front = cars[0].transform.FindChild("Body").FindChild("LensLights").FindChild("LeftFrontLight").GetComponent<LensFlare>();
 			Show("camera ahead at 13 units: front flare brightness", front.brightness);
 			cam.position = new Vector3(-8, 1, 15);
 			cam.LookAt(new Vector3(-0.7f, 0.6f, 2));
-			Steps(6, 0.02f);
+			Scenes.Steps(6, 0.02f);
 			Show("camera 30 degrees aside: front flare brightness, shown", front.brightness + ", " + front.gameObject.activeSelf);
 			cam.GetComponent<CarCameras>().enabled = true;
 			render.SetCameraMode(0);
@@ -352,42 +333,18 @@ public static class Program
 			Show("spoiler scale, material", spoiler.localScale + ", " + spoiler.renderer.material.name);
 			Show("body ride height, tilt", tun.BodyContainer.localPosition.y + ", " + tun.BodyContainer.eulerAngles.x);
 			Show("neon lamp, colour", tun.NeonRenders[0].material.GetTexture("_MainTex").name + ", " + tun.NeonColor);
-			Steps(37, 0.02f);
+			Scenes.Steps(37, 0.02f);
 			Show("neon 0.76 s into the fade: alpha", tun.NeonColor.a);
 			Show("exhaust nozzles, chrome", tun.ExhaustsPositions.Length + ", " + (tun.ExhaustsParent.childCount > 0));
 			Show("chrome nozzle material (standard exhausts removed with kit 0)", CountNamed(cars[0].transform, "nozzle_left", ""));
 			tun.OverrideUserSuspensionDistance(1);
-			Steps(150, 0.02f);
+			Scenes.Steps(150, 0.02f);
 			Show("ride height raised to 1: body y", tun.BodyContainer.localPosition.y);
 			AIT_VisualTuningController rivalTun = cars[1].VisTunC;
 			Show("rival colour, kit kept, neon kept, restart data", rivalTun.GetCurrentBody().renderer.material.color + ", " + Kept(rivalTun.BodyKitsGO) + ", " + (rivalTun.NeonParent != null) + ", "
 				+ StaticRaceController.AR_RivalData.ColorN + "/" + StaticRaceController.AR_RivalData.BodyKitN);
 			Show("rival minor reflection objects", rivalTun.ReflectionObjects.FindAll(o => o.MinorObject).Count + " of " + rivalTun.ReflectionObjects.Count);
 		}
-	}
-
-	/// <summary>The garage: Main Camera, the player's car set up by the race start, and the screens.</summary>
-	static AIT_SharedRefs[] GarageScene()
-	{
-		Scenes.MainCamera();
-		AIT_SharedRefs player = Scenes.Car("Player", false, Vector3.zero);
-		Scenes.Race(player);
-		Scenes.Garage(player);
-		Engine.Step(0.02f);
-		return new[] { player };
-	}
-
-	static ParticleSystem[] Particles(AIT_SharedRefs car, string name)
-	{
-		System.Collections.Generic.List<ParticleSystem> found = new System.Collections.Generic.List<ParticleSystem>();
-		Collect(car.transform, name, found);
-		return found.ToArray();
-	}
-
-	static void Collect(Transform t, string name, System.Collections.Generic.List<ParticleSystem> found)
-	{
-		if (t.name == name && t.GetComponent<ParticleSystem>() != null) found.Add(t.GetComponent<ParticleSystem>());
-		foreach (Transform c in t) Collect(c, name, found);
 	}
 
 	static int CountNamed(Transform t, string name, string prefix)

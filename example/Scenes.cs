@@ -4,6 +4,7 @@
  * look up. The tests build their scenes here too.
  */
 using System;
+using System.Collections.Generic;
 using KGFUtils.Settings;
 using UnityEngine;
 
@@ -24,6 +25,32 @@ public static class Scenes
 		StaticRaceController.AR_RivalData = null;
 		StaticCarsController.PaintBodyMaterials = new[] { new Material("PaintMetallic", "_Cube", "_Color"), new Material("PaintMatt", "_Color") };
 		StaticCarsController.PaintDisksMaterials = new[] { new Material("DiskMetallic", "_Color"), new Material("DiskMatt", "_Color") };
+	}
+
+	/// <summary>Steps count frames of dt seconds each.</summary>
+	public static void Steps(int count, float dt)
+	{
+		for (int i = 0; i < count; i++) Engine.Step(dt);
+	}
+
+	/// <summary>Sends OnPress to each named button, as NGUI does on a touch.</summary>
+	public static void Press(params string[] buttons)
+	{
+		foreach (string b in buttons) GameObject.Find(b).SendMessage("OnPress");
+	}
+
+	/// <summary>The particle systems on the car's objects of that name.</summary>
+	public static ParticleSystem[] Particles(AIT_SharedRefs car, string name)
+	{
+		List<ParticleSystem> found = new List<ParticleSystem>();
+		Collect(car.transform, name, found);
+		return found.ToArray();
+	}
+
+	static void Collect(Transform t, string name, List<ParticleSystem> found)
+	{
+		if (t.name == name && t.GetComponent<ParticleSystem>() != null) found.Add(t.GetComponent<ParticleSystem>());
+		foreach (Transform c in t) Collect(c, name, found);
 	}
 
 	public static GameObject Child(Transform parent, string name, Vector3 position, params Type[] components)
@@ -147,6 +174,29 @@ public static class Scenes
 		Race(player, rival);
 		Engine.Step(0.02f);
 		return new[] { player, rival };
+	}
+
+	/// <summary>Main Camera, the player's car and a fork linked to a crossroad, started.</summary>
+	public static AIT_WayFork Fork(out AIT_SharedRefs car, out AIT_CrossroadController crossroad)
+	{
+		MainCamera();
+		car = Car("Player", false, Vector3.zero);
+		crossroad = new GameObject("Crossroad", typeof(AIT_CrossroadController)).GetComponent<AIT_CrossroadController>();
+		AIT_WayFork fork = new GameObject("Fork1", typeof(BoxCollider), typeof(AIT_WayFork)).GetComponent<AIT_WayFork>();
+		fork.CrossroadCntrl = crossroad;
+		Engine.Step(0.02f);
+		return fork;
+	}
+
+	/// <summary>Main Camera, the player's car set up by the race start, and the garage screens, started.</summary>
+	public static GarageInterfaceController GarageScene()
+	{
+		MainCamera();
+		AIT_SharedRefs player = Car("Player", false, Vector3.zero);
+		Race(player);
+		GarageInterfaceController garage = Garage(player);
+		Engine.Step(0.02f);
+		return garage;
 	}
 
 	static UILabel Label(Transform parent, string name)

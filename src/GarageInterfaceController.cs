@@ -39,11 +39,13 @@ public class GarageInterfaceController : MonoBehaviour
 	{
 		int index=Configuration.CheckSpoiler(Car.DataC.GeneralData.Name);
 		if(index!=-1)
-		{
-			SpoilerInfo saved=Configuration.GetSpoilers(index);
-			Spoilers.SetBoughtSpoiler(new SpoilerInfo(){ResId=saved.ResId,Name=saved.Name,Price=saved.Price,GroupID=saved.GroupID,
-				LengthAdjust=saved.LengthAdjust,HeightAdjust=saved.HeightAdjust},false);
-		}
+			Spoilers.SetBoughtSpoiler(Copy(Configuration.GetSpoilers(index)),false);
+	}
+
+	private static SpoilerInfo Copy(SpoilerInfo _spoiler)
+	{
+		return new SpoilerInfo(){ResId=_spoiler.ResId,Name=_spoiler.Name,Price=_spoiler.Price,GroupID=_spoiler.GroupID,
+			LengthAdjust=_spoiler.LengthAdjust,HeightAdjust=_spoiler.HeightAdjust};
 	}
 
 	/// <summary>
@@ -57,9 +59,10 @@ public class GarageInterfaceController : MonoBehaviour
 			RemoveSpoiler();
 			return;
 		}
-		SpoilerInfo info=Spoilers.GetCurrentSpoilerInfo();
-		Configuration.GetTuning(Car.DataC.GeneralData.Name).Spoiler=new SpoilerInfo(){ResId=info.ResId,Name=info.Name,Price=info.Price,
-			GroupID=info.GroupID,LengthAdjust=(info.LengthAdjust-0.5f)/2,HeightAdjust=(info.HeightAdjust-0.5f)/2};
+		SpoilerInfo saved=Copy(Spoilers.GetCurrentSpoilerInfo());
+		saved.LengthAdjust=(saved.LengthAdjust-0.5f)/2;
+		saved.HeightAdjust=(saved.HeightAdjust-0.5f)/2;
+		Configuration.GetTuning(Car.DataC.GeneralData.Name).Spoiler=saved;
 		ShowBoughtSpoiler();
 	}
 

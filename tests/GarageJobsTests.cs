@@ -8,24 +8,6 @@ using Xunit;
 
 public class GarageJobsTests
 {
-	AIT_SharedRefs car;
-
-	/// <summary>Main Camera, the player's car set up by the race start, and the garage screens.</summary>
-	GarageInterfaceController Garage()
-	{
-		Scenes.MainCamera();
-		car = Scenes.Car("Player", false, Vector3.zero);
-		Scenes.Race(car);
-		GarageInterfaceController garage = Scenes.Garage(car);
-		Engine.Step(0.02f);
-		return garage;
-	}
-
-	static void Steps(int count, float dt)
-	{
-		for (int i = 0; i < count; i++) Engine.Step(dt);
-	}
-
 	static readonly Color Selected = new Color(0.1f, 0.66f, 0f, 0.58f);
 
 	static Color Row(Transform grid, int index)
@@ -49,13 +31,13 @@ public class GarageJobsTests
 	public void Job11_RowRelease_SelectsRowAndMountsSpoiler()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSpoilers");
 		Transform grid = garage.Spoilers.ListGrid.transform;
 		grid.GetChild(2).FindChild("Background").gameObject.SendMessage("ReleaseItem");
 		Assert.Equal(Selected, Row(grid, 2));
 		Assert.NotEqual(Selected, Row(grid, 1));
-		Assert.True(car.VisTunC.RecursiveFindTransform("sp3(Clone)") != null);
+		Assert.True(garage.Car.VisTunC.RecursiveFindTransform("sp3(Clone)") != null);
 		Assert.True(garage.Spoilers.ParametersRoot.activeSelf);
 	}
 
@@ -63,26 +45,26 @@ public class GarageJobsTests
 	public void Job12_ScrollDrag_UpdatesLabelAndRideHeight()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSuspension");
 		garage.Suspension.SuspDistScrollBar.scrollValue = 1;
 		garage.Suspension.SuspDistScrollBar.gameObject.SendMessage("OnDrag");
 		Assert.Equal("+10 cm", garage.Suspension.SuspensionDistLabel.text);
-		Assert.Equal(0.1f, car.VisTunC.BodyContainer.localPosition.y, 4);
+		Assert.Equal(0.1f, garage.Car.VisTunC.BodyContainer.localPosition.y, 4);
 	}
 
 	[Fact]
 	public void Job13_HeldArrows_RepeatStepsOnTheirBars()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSuspension");
 		string[] expected = { "+0 cm, -8%", "-2 cm, -8%", "-2 cm, +0%", "+0 cm, +0%" };
 		string[] arrows = { "ArrowLeft", "ArrowLeftDist", "ArrowRight", "ArrowRightDist" };
 		for (int i = 0; i < 4; i++)
 		{
 			GameObject.Find(arrows[i]).SendMessage("OnPress");
-			Steps(10, 0.1f);
+			Scenes.Steps(10, 0.1f);
 			GameObject.Find(arrows[i]).SendMessage("OnPress");
 			Assert.Equal(expected[i], garage.Suspension.SuspensionDistLabel.text + ", " + garage.Suspension.MassPointLabel.text);
 		}
@@ -92,7 +74,7 @@ public class GarageJobsTests
 	public void Job14_SpoilerShop_OpenSelectBuySell()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
 		Assert.Equal("All spoilers", shop.CurSetNameLabel.text);
@@ -115,12 +97,12 @@ public class GarageJobsTests
 	public void Job15_SuspensionScreen_OpenArrowsInstallStock()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SuspensionInterface susp = garage.Suspension;
 		garage.gameObject.SendMessage("ShowSuspension");
 		Assert.Equal("Stock suspension, +0 cm, +0%", susp.OldParametersLabel.text + ", " + susp.SuspensionDistLabel.text + ", " + susp.MassPointLabel.text);
 		susp.SetPressSliderArrows(3);
-		Steps(8, 0.1f);
+		Scenes.Steps(8, 0.1f);
 		susp.SetPressSliderArrows(3);
 		susp.SetPressSliderArrows(2);
 		susp.SetPressSliderArrows(2);
@@ -145,7 +127,7 @@ public class GarageJobsTests
 	public void ArrowName_PicksBarAndDirection(string arrow, float mass, float dist)
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSuspension");
 		GameObject.Find(arrow).SendMessage("OnPress");
 		GameObject.Find(arrow).SendMessage("OnPress");
@@ -157,14 +139,14 @@ public class GarageJobsTests
 	public void Suspension_BelowMiddle_UsesMinLimitAndNegativeLabels()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SuspensionInterface susp = garage.Suspension;
 		garage.gameObject.SendMessage("ShowSuspension");
 		susp.SuspDistScrollBar.scrollValue = 0;
 		susp.MassPointScrollBar.scrollValue = 0;
 		susp.SuspDistScrollBar.gameObject.SendMessage("OnDrag");
 		Assert.Equal("-6 cm, -100%", susp.SuspensionDistLabel.text + ", " + susp.MassPointLabel.text);
-		Assert.Equal(-0.06f, car.VisTunC.BodyContainer.localPosition.y, 4);
+		Assert.Equal(-0.06f, garage.Car.VisTunC.BodyContainer.localPosition.y, 4);
 		susp.SuspensionInstall();
 		Assert.Equal("Height -6 cm, mass -100%", susp.OldParametersLabel.text);
 	}
@@ -173,7 +155,7 @@ public class GarageJobsTests
 	public void SuspensionInstall_RemovesOnlyWhenUnchanged()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SuspensionInterface susp = garage.Suspension;
 		garage.gameObject.SendMessage("ShowSuspension");
 		susp.SuspensionInstall();
@@ -191,7 +173,7 @@ public class GarageJobsTests
 	public void SpoilerPercents_FloorTowardsMinus()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
 		shop.ItemReleaseHandler(3);
@@ -199,7 +181,7 @@ public class GarageJobsTests
 		shop.HeightScrollBar.scrollValue = 0.25f;
 		shop.UpdatePercents();
 		Assert.Equal("+12% -13%", shop.LengthPercent.text + " " + shop.HeightPercent.text);
-		Assert.Equal("(1.00, 0.87, 1.12)", car.VisTunC.RecursiveFindTransform("sp3(Clone)").localScale.ToString());
+		Assert.Equal("(1.00, 0.87, 1.12)", garage.Car.VisTunC.RecursiveFindTransform("sp3(Clone)").localScale.ToString());
 	}
 
 	[Theory]
@@ -208,7 +190,7 @@ public class GarageJobsTests
 	public void SetSwitch_KeepsSelectionOnlyIfListHoldsIt(int list, string name, bool kept)
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
 		shop.ItemReleaseHandler(3);
@@ -222,7 +204,7 @@ public class GarageJobsTests
 	public void SpoilersBuy_RemovesOnlyWhenUnchanged()
 	{
 		Scenes.Reset();
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
 		shop.ItemReleaseHandler(3);
@@ -242,7 +224,7 @@ public class GarageJobsTests
 		Scenes.Reset();
 		SpoilerInfo saved = new SpoilerInfo { ResId = 3, Name = "Wing", GroupID = 1, LengthAdjust = 0.125f, HeightAdjust = -0.25f };
 		Configuration.GetTuning("Player").Spoiler = saved;
-		GarageInterfaceController garage = Garage();
+		GarageInterfaceController garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
 		Assert.Equal("Sport, Wing", shop.CurSetNameLabel.text + ", " + shop.OldSpoilerLabel.text);

@@ -8,28 +8,11 @@ using Xunit;
 
 static class RaceJobsScene
 {
-	public static void Steps(int count, float dt)
-	{
-		for (int i = 0; i < count; i++) Engine.Step(dt);
-	}
-
 	public static void AssertVec(Vector3 expected, Vector3 actual, int precision = 3)
 	{
 		Assert.Equal(expected.x, actual.x, precision);
 		Assert.Equal(expected.y, actual.y, precision);
 		Assert.Equal(expected.z, actual.z, precision);
-	}
-
-	/// <summary>Job 2's scene: Main Camera, the player's car and a fork linked to a crossroad.</summary>
-	public static AIT_WayFork Fork(out AIT_SharedRefs car, out AIT_CrossroadController crossroad)
-	{
-		Scenes.MainCamera();
-		car = Scenes.Car("Player", false, Vector3.zero);
-		crossroad = new GameObject("Crossroad", typeof(AIT_CrossroadController)).GetComponent<AIT_CrossroadController>();
-		AIT_WayFork fork = new GameObject("Fork1", typeof(BoxCollider), typeof(AIT_WayFork)).GetComponent<AIT_WayFork>();
-		fork.CrossroadCntrl = crossroad;
-		Engine.Step(0.02f);
-		return fork;
 	}
 
 	public static void Enter(GameObject trigger, AIT_SharedRefs car)
@@ -45,11 +28,6 @@ static class RaceJobsScene
 
 public class RaceJobsExampleTests
 {
-	static void Press(params string[] buttons)
-	{
-		foreach (string b in buttons) GameObject.Find(b).SendMessage("OnPress");
-	}
-
 	[Fact]
 	public void Job1_SensorButtonsDriveAccelAndSteerAndReload()
 	{
@@ -62,22 +40,22 @@ public class RaceJobsExampleTests
 		CodeStage.AdvancedFPSCounter.AFPSCounter fps = GameObject.Find("Advanced FPS Counter").GetComponent<CodeStage.AdvancedFPSCounter.AFPSCounter>();
 		Assert.True(fps.enabled);
 
-		Press("GasPedal", "RightSteerArrow");
-		RaceJobsScene.Steps(5, 0.1f);
+		Scenes.Press("GasPedal", "RightSteerArrow");
+		Scenes.Steps(5, 0.1f);
 		Assert.Equal(0.5f, sensors.Accel, 4);
 		Assert.Equal(0.5f, sensors.Steer, 4);
 
-		Press("GasPedal", "RightSteerArrow", "BrakePedal", "LeftSteerArrow");
-		RaceJobsScene.Steps(10, 0.1f);
+		Scenes.Press("GasPedal", "RightSteerArrow", "BrakePedal", "LeftSteerArrow");
+		Scenes.Steps(10, 0.1f);
 		Assert.Equal(-1f, sensors.Accel, 4);
 		Assert.Equal(-0.5f, sensors.Steer, 4);
 
-		Press("BrakePedal", "LeftSteerArrow");
-		RaceJobsScene.Steps(3, 0.1f);
+		Scenes.Press("BrakePedal", "LeftSteerArrow");
+		Scenes.Steps(3, 0.1f);
 		Assert.Equal(-0.7f, sensors.Accel, 4);
 		Assert.Equal(-0.2f, sensors.Steer, 4);
 
-		Press("ReloadLevel");
+		Scenes.Press("ReloadLevel");
 		Assert.Equal(0, Application.loadedLevel);
 		Assert.False(fps.enabled);
 	}
@@ -88,7 +66,7 @@ public class RaceJobsExampleTests
 		Scenes.Reset();
 		AIT_SharedRefs car;
 		AIT_CrossroadController crossroad;
-		AIT_WayFork fork = RaceJobsScene.Fork(out car, out crossroad);
+		AIT_WayFork fork = Scenes.Fork(out car, out crossroad);
 
 		RaceJobsScene.Enter(fork.gameObject, car);
 		Assert.Same(fork, RaceJobsScene.PathDB().CarForks[car.transform]);
@@ -169,7 +147,7 @@ public class RaceJobsExampleTests
 		Engine.Step(0.02f);
 		Input.MouseButtons[0] = false;
 		Input.Axes["Mouse ScrollWheel"] = 1;
-		RaceJobsScene.Steps(50, 0.02f);
+		Scenes.Steps(50, 0.02f);
 		Assert.Equal(4f, cams.distance);
 		RaceJobsScene.AssertVec(new Vector3(-2.17f, 1.37f, -3.07f), cam.position, 2);
 
@@ -239,9 +217,9 @@ public class RaceJobsExampleTests
 		Scenes.Reset();
 		Application.LoadLevel(0);
 		new GameObject("Loader", typeof(TestLoadScene));
-		RaceJobsScene.Steps(99, 0.1f);
+		Scenes.Steps(99, 0.1f);
 		Assert.Equal(0, Application.loadedLevel);
-		RaceJobsScene.Steps(2, 0.1f);
+		Scenes.Steps(2, 0.1f);
 		Assert.Equal(1, Application.loadedLevel);
 	}
 }
@@ -265,7 +243,7 @@ public class RaceJobsSensorRuleTests
 		TestAITSensorController sensors = Sensors();
 		sensors.SharedHandler("GasPedal");
 		sensors.SharedHandler("LeftSteerArrow");
-		RaceJobsScene.Steps(heldFrames, 0.05f);
+		Scenes.Steps(heldFrames, 0.05f);
 		sensors.SharedHandler("GasPedal");
 		sensors.SharedHandler("LeftSteerArrow");
 		Engine.Step(0.1f);
@@ -280,14 +258,14 @@ public class RaceJobsSensorRuleTests
 		TestAITSensorController sensors = Sensors();
 		sensors.SharedHandler("GasPedal");
 		sensors.SharedHandler("RightSteerArrow");
-		RaceJobsScene.Steps(15, 0.1f);
+		Scenes.Steps(15, 0.1f);
 		Assert.Equal(1f, sensors.Accel);
 		Assert.Equal(1f, sensors.Steer);
 		sensors.SharedHandler("GasPedal");
 		sensors.SharedHandler("RightSteerArrow");
 		sensors.SharedHandler("BrakePedal");
 		sensors.SharedHandler("LeftSteerArrow");
-		RaceJobsScene.Steps(3, 0.1f);
+		Scenes.Steps(3, 0.1f);
 		Assert.Equal(0.4f, sensors.Accel, 4);
 		Assert.Equal(0.7f, sensors.Steer, 4);
 	}
@@ -305,7 +283,7 @@ public class RaceJobsForkRuleTests
 		Scenes.Reset();
 		AIT_SharedRefs car;
 		AIT_CrossroadController crossroad;
-		AIT_WayFork fork = RaceJobsScene.Fork(out car, out crossroad);
+		AIT_WayFork fork = Scenes.Fork(out car, out crossroad);
 		crossroad.EnterToCrossroad(car.transform);
 		car.transform.eulerAngles = new Vector3(0, heading, 0);
 		RaceJobsScene.Enter(fork.gameObject, car);
@@ -319,7 +297,7 @@ public class RaceJobsForkRuleTests
 		Scenes.Reset();
 		AIT_SharedRefs car;
 		AIT_CrossroadController crossroad;
-		AIT_WayFork fork = RaceJobsScene.Fork(out car, out crossroad);
+		AIT_WayFork fork = Scenes.Fork(out car, out crossroad);
 		fork.ZDirection = -1;
 		car.transform.eulerAngles = new Vector3(0, 180, 0);
 		RaceJobsScene.Enter(fork.gameObject, car);

@@ -2,31 +2,12 @@
  * Render jobs 16 and 17 of the example, then the rules of the render and visual tuning controllers.
  */
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class RenderJobsTests
 {
-	static void Steps(int count, float dt)
-	{
-		for (int i = 0; i < count; i++) Engine.Step(dt);
-	}
-
-	static ParticleSystem[] Particles(AIT_SharedRefs car, string name)
-	{
-		List<ParticleSystem> found = new List<ParticleSystem>();
-		Collect(car.transform, name, found);
-		return found.ToArray();
-	}
-
-	static void Collect(Transform t, string name, List<ParticleSystem> found)
-	{
-		if (t.name == name && t.GetComponent<ParticleSystem>() != null) found.Add(t.GetComponent<ParticleSystem>());
-		foreach (Transform c in t) Collect(c, name, found);
-	}
-
 	static int CountNamed(Transform t, string name)
 	{
 		int n = t.name == name ? 1 : 0;
@@ -144,9 +125,9 @@ public class RenderJobsTests
 		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SwitchBurnoutPaticles(true);
 		player.RenderC.SetBurnoutParticlesIntensity(2);
-		ParticleSystem[] burn = Particles(player, "Burnout");
+		ParticleSystem[] burn = Scenes.Particles(player, "Burnout");
 		Assert.Equal(burnout, Rates(burn));
-		Assert.Equal(smoke, Rates(Particles(player, "TireSmoke")));
+		Assert.Equal(smoke, Rates(Scenes.Particles(player, "TireSmoke")));
 		Assert.Equal(shown, burn[1].gameObject.activeSelf);
 	}
 
@@ -162,7 +143,7 @@ public class RenderJobsTests
 		player.RenderC.SetBurnoutParticlesIntensity(2);
 		player.RenderC.SetBurnoutHideMode(mode);
 		player.RenderC.SetBurnoutParticlesIntensity(1);
-		ParticleSystem[] burn = Particles(player, "Burnout");
+		ParticleSystem[] burn = Scenes.Particles(player, "Burnout");
 		Assert.Equal(emitting, burn[0].enableEmission + "/" + burn[1].enableEmission);
 		Assert.Equal(rates, Rates(burn));
 	}
@@ -174,10 +155,10 @@ public class RenderJobsTests
 		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SwitchBurnoutPaticles(true);
 		player.RenderC.SwitchBurnoutPaticles(false);
-		ParticleSystem[] burn = Particles(player, "Burnout");
-		Steps(140, 0.02f);
+		ParticleSystem[] burn = Scenes.Particles(player, "Burnout");
+		Scenes.Steps(140, 0.02f);
 		Assert.True(burn[1].gameObject.activeSelf);
-		Steps(20, 0.02f);
+		Scenes.Steps(20, 0.02f);
 		Assert.False(burn[1].gameObject.activeSelf);
 	}
 
@@ -191,7 +172,7 @@ public class RenderJobsTests
 		Configuration.Data.GraphicsQualityLevel = quality;
 		AIT_SharedRefs player = Scenes.PlayerAndRival()[0];
 		player.RenderC.SetDriftParticlesRate(30);
-		Assert.Equal(rate, Particles(player, "DriftParticles(Clone)")[0].emissionRate);
+		Assert.Equal(rate, Scenes.Particles(player, "DriftParticles(Clone)")[0].emissionRate);
 	}
 
 	[Fact]
@@ -254,9 +235,9 @@ public class RenderJobsTests
 		Configuration.GetTuning("Player").Suspension = new SuspensionInfo { SuspensionDistance = 0.75f, MassPointPercent = 0.5f };
 		AIT_VisualTuningController tun = Scenes.PlayerAndRival()[0].VisTunC;
 		tun.OverrideUserSuspensionDistance(1);
-		Steps(25, 0.02f);
+		Scenes.Steps(25, 0.02f);
 		Assert.Equal(0.07f, tun.BodyContainer.localPosition.y, 4);
-		Steps(50, 0.02f);
+		Scenes.Steps(50, 0.02f);
 		Assert.Equal(0.1f, tun.BodyContainer.localPosition.y, 4);
 	}
 
@@ -267,9 +248,9 @@ public class RenderJobsTests
 		Configuration.GetTuning("Player").Neon = new NeonInfo { ResId = 2, LampColor = new Color(0, 1, 1), Flicker = 1.5f };
 		AIT_VisualTuningController tun = Scenes.PlayerAndRival()[0].VisTunC;
 		Assert.Equal("Lamp2", tun.NeonRenders[0].material.GetTexture("_MainTex").name);
-		Steps(3, 0.25f);
+		Scenes.Steps(3, 0.25f);
 		Assert.Equal(0.8f * (1 - 0.77f / 1.5f), tun.NeonColor.a, 4);
-		Steps(4, 0.25f);
+		Scenes.Steps(4, 0.25f);
 		Assert.Equal(0.8f * 0.25f / 1.5f, tun.NeonColor.a, 4);
 		Assert.Equal(new Color(0, 1, 1, tun.NeonColor.a), tun.NeonRenders[3].material.color);
 	}
