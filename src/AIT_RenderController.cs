@@ -373,6 +373,7 @@ public class AIT_RenderController : MonoBehaviour
 			BurnoutParticles[j].enableEmission=true;
 			BurnoutTSParticles[j].emissionRate=0;
 			BurnoutParticles[j].emissionRate=0;
+			BurnoutDisabledTimer=0;
 		}
 		else
 		{
@@ -586,6 +587,12 @@ public class AIT_RenderController : MonoBehaviour
 		CubemapCamera.transform.rotation=transform.rotation;
 		
 		return CubemapCamera.RenderToCubemap(CubemapTexture, faceMask);
+	}
+	
+	void OnDestroy()
+	{
+		if(CubemapTexture)
+			Destroy(CubemapTexture);
 	}
 	
 	/// <summary>

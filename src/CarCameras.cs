@@ -153,6 +153,7 @@ public class CarCameras : MonoBehaviour
 		target = _target;
 		mtarget = target;
 		StartYTargetAngle = _target.eulerAngles.y;
+		LastCurrentEUY = -1;
 	}
 	
 	public void SetFreeCamera(){
@@ -235,9 +236,10 @@ public class CarCameras : MonoBehaviour
 			if(LastCurrentEUY == -1) LastCurrentEUY = _current_y;
 			
 			//360 switch fix			
-			if(LastCurrentEUY - _current_y > 180.0f){
+			while(LastCurrentEUY - _current_y > 180.0f){
 				_current_y += 360.0f;
-			}else if(LastCurrentEUY - _current_y < -180.0f){
+			}
+			while(LastCurrentEUY - _current_y < -180.0f){
 				_current_y -= 360.0f;	
 			}
 			

@@ -438,7 +438,7 @@ public class SpoilersInterfaceController : MonoBehaviour
     }
 
     /// <summary>
-    /// Example: length 0.7 gives +10% and height 0.45 gives -3%, because FloorToInt(-2.5) is -3.
+    /// Example: length 0.7 gives +10% and height 0.48 gives -1%, each rounded to the nearest whole percent.
     /// Both raw values are stored in the current cache entry, and the whole percents go to the size
     /// handler.
     /// </summary>
@@ -446,8 +446,8 @@ public class SpoilersInterfaceController : MonoBehaviour
     {
         float len = LengthScrollBar.scrollValue;
         float hgt = HeightScrollBar.scrollValue;
-        int len_calibr = Mathf.FloorToInt( ConvertScrollValueToPercents( len ) );
-        int hgt_calibr = Mathf.FloorToInt( ConvertScrollValueToPercents( hgt ) );
+        int len_calibr = Mathf.RoundToInt( ConvertScrollValueToPercents( len ) );
+        int hgt_calibr = Mathf.RoundToInt( ConvertScrollValueToPercents( hgt ) );
 
         if( CurrentCachePos != -1 )
         {

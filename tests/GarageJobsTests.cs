@@ -170,18 +170,18 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void SpoilerPercents_FloorTowardsMinus()
+	public void SpoilerPercents_OneStepIsOnePercentEachWay()
 	{
 		Scenes.Reset();
 		GarageInterfaceController garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
 		shop.ItemReleaseHandler(3);
-		shop.LengthScrollBar.scrollValue = 0.75f;
-		shop.HeightScrollBar.scrollValue = 0.25f;
+		shop.LengthScrollBar.scrollValue = 0.52f;
+		shop.HeightScrollBar.scrollValue = 0.48f;
 		shop.UpdatePercents();
-		Assert.Equal("+12% -13%", shop.LengthPercent.text + " " + shop.HeightPercent.text);
-		Assert.Equal("(1.00, 0.87, 1.12)", garage.Car.VisTunC.RecursiveFindTransform("sp3(Clone)").localScale.ToString());
+		Assert.Equal("+1% -1%", shop.LengthPercent.text + " " + shop.HeightPercent.text);
+		Assert.Equal("(1.00, 0.99, 1.01)", garage.Car.VisTunC.RecursiveFindTransform("sp3(Clone)").localScale.ToString());
 	}
 
 	[Theory]

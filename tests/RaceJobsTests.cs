@@ -367,4 +367,25 @@ public class RaceJobsCameraRuleTests
 		Engine.Step(0.1f);
 		Assert.Equal(secondYaw, cams.yawAngle, 3);
 	}
+
+	/// <summary>
+	/// Circling twice keeps the lag at its steady 20°, and a new target's heading restarts it at 0.
+	/// </summary>
+	[Fact]
+	public void YawLagUnwrapsEveryTurnAndRestartsOnNewTarget()
+	{
+		Scenes.Reset();
+		AIT_SharedRefs[] cars = Scenes.PlayerAndRival();
+		CarCameras cams = GameObject.Find("Main Camera").GetComponent<CarCameras>();
+		for (int i = 1; i <= 72; i++)
+		{
+			cars[0].transform.eulerAngles = new Vector3(0, i * 10 % 360, 0);
+			Engine.Step(0.25f);
+		}
+		Assert.Equal(-20f, cams.yawAngle, 1);
+		cars[1].transform.eulerAngles = new Vector3(0, 10, 0);
+		cams.ChangeTarget(cars[1].transform);
+		Engine.Step(0.25f);
+		Assert.Equal(0f, cams.yawAngle, 3);
+	}
 }
