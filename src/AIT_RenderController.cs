@@ -141,13 +141,13 @@ public class AIT_RenderController : MonoBehaviour
 		if(QLevel>1)
 		{
 			GameObject LightProj=(GameObject)Instantiate(Resources.Load("FX/LightProjector", typeof(GameObject)));
-			GameObject GO2=(GameObject)Instantiate(Resources.Load("CarSHLight", typeof(GameObject)));
+			GameObject SHLight=(GameObject)Instantiate(Resources.Load("CarSHLight", typeof(GameObject)));
 			Transform LightProjTF=LightProj.transform;
 			
 			LightProjTF.parent=transform;
 			LightProjTF.localPosition=new Vector3(0,1,7);
 			LightProjTF.parent=BodyTF;
-			Transform SHLightTF=GO2.transform;
+			Transform SHLightTF=SHLight.transform;
 			SHLightTF.parent=transform;
 			SHLightTF.localPosition=new Vector3(0,0.5f,3.5f);
 		}
@@ -296,9 +296,9 @@ public class AIT_RenderController : MonoBehaviour
 		
 	}
 	
-	public void SetUserMat(Renderer _mat)
+	public void SetUserMat(Renderer _body_render)
 	{
-		BodyRender=_mat;
+		BodyRender=_body_render;
 	}
 	
 	
@@ -758,11 +758,11 @@ public class AIT_RenderController : MonoBehaviour
 						// before the cap. The distance factor is 1 up to 3 units, 0.6 at 15 units,
 						// and never below 0.2. For example, angle 20 of fade 40 on the near side
 						// gives 1.5, capped at 0.6, then times 0.6 at 15 units gives 0.36.
-						float d33=1.0f-(Angle)/(FadeAngle);
+						float FAngle=1.0f-(Angle)/(FadeAngle);
 						
 						float FDist=Mathf.Max(0.2f,Mathf.Min(1.0f-(d1/30-0.1f),1.0f));
 						
-						Brightness=Mathf.Min(Mathf.Max(0,d33*(EdgeSide ? 1:3)),Max)*FDist*XAngleMul;
+						Brightness=Mathf.Min(Mathf.Max(0,FAngle*(EdgeSide ? 1:3)),Max)*FDist*XAngleMul;
 						Flare.LensControl.brightness=Brightness;
 						
 					}

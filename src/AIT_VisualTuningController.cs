@@ -238,11 +238,11 @@ public class AIT_VisualTuningController : MonoBehaviour
 	/// the low set; any other value leaves materials unchanged.
 	/// </summary>
 	public void ReplaceChromeObjects(Transform _root) {
-		int pq = Configuration.Data.GraphicsChromeShadersN;
-		if(pq<=0 || pq>2)
+		int chrome_n = Configuration.Data.GraphicsChromeShadersN;
+		if(chrome_n<=0 || chrome_n>2)
 			return;
 		
-		pq-=1;
+		chrome_n-=1;
 		
 		// Both chrome materials are loaded on first use and kept for later calls.
 		if(ChromeSets == null)
@@ -265,7 +265,7 @@ public class AIT_VisualTuningController : MonoBehaviour
 				string mat_name = my_mat.name;
 				
 				if(mat_name.Contains("sabre_sample3_armv6")) {
-					materials[j] = ChromeSets[pq];
+					materials[j] = ChromeSets[chrome_n];
 				}
 				
 				
@@ -617,8 +617,8 @@ public class AIT_VisualTuningController : MonoBehaviour
             }
             // Wheels 0 and 2 (FL, RL) get layer 15, wheels 1 and 3 get layer 14; SetCustomPaint
             // restores these for non-matt paint.
-            int _layermask = (i == 0 || i == 2) ? 15 : 14;
-            disk_tf.gameObject.layer = _layermask;
+            int _layer = (i == 0 || i == 2) ? 15 : 14;
+            disk_tf.gameObject.layer = _layer;
             Transform _brake_transform = WheelsGO[i].transform.FindChild("Brake");
             _brake_transform.localPosition = new Vector3(_brake_distance, 0f, 0f);
             _brake_transform.gameObject.SetActive(!_brakeHidden);
@@ -626,8 +626,8 @@ public class AIT_VisualTuningController : MonoBehaviour
             // Ratio of target to present size on each axis; multiplying it into the scale makes
             // the disk exactly the target size. E.g. target x 0.3339 with present x 0.6678 halves
             // the x scale.
-            Vector3 _life_count_point = new Vector3(_new_physicsgauge_value[0] / _mesh_bounds_size[0], _new_physicsgauge_value[1] / _mesh_bounds_size[1], _new_physicsgauge_value[2] / _mesh_bounds_size[2]);
-            _new_scale.Scale(_life_count_point);
+            Vector3 _scale_ratio = new Vector3(_new_physicsgauge_value[0] / _mesh_bounds_size[0], _new_physicsgauge_value[1] / _mesh_bounds_size[1], _new_physicsgauge_value[2] / _mesh_bounds_size[2]);
+            _new_scale.Scale(_scale_ratio);
             disk_tf.localScale = _new_scale;
             disk_tf.gameObject.name = "Disk";
             CurrentDiskTransform[i] = disk_tf;
@@ -920,15 +920,15 @@ public class AIT_VisualTuningController : MonoBehaviour
 		
 		for(int n = 0; n < num_children_of_parent; n++)
 		{
-			Transform arm_tf = ParentTransform.GetChild(n);
-			if(arm_tf.name == name)
+			Transform child_tf = ParentTransform.GetChild(n);
+			if(child_tf.name == name)
 			{
-				return arm_tf;
+				return child_tf;
 			}
-			if(arm_tf.GetChildCount() > 0)
+			if(child_tf.GetChildCount() > 0)
 			{
-				Transform trans = RecursiveFindTransform(name, arm_tf);
-				if(trans != arm_tf)
+				Transform trans = RecursiveFindTransform(name, child_tf);
+				if(trans != child_tf)
 				{
 					return trans;
 				}

@@ -52,10 +52,9 @@ public class AIT_WayFork : MonoBehaviour {
 		if(_col.name=="Collider")
 		{
 			Transform _root = _col.transform.root;
-			// _dot holds an angle in degrees, not a dot product.
-			float _dot = Vector3.Angle(_root.forward, transform.forward*ZDirection);
+			float _angle = Vector3.Angle(_root.forward, transform.forward*ZDirection);
 			
-			if(_dot < 30f)
+			if(_angle < 30f)
 			{
 				if(_root.name=="TruckTraffic(Clone)")
 				{

@@ -6,16 +6,16 @@ using UnityEngine;
 
 public class BlobShadowController : MonoBehaviour {
 		
-	private Transform mTranform;
+	private Transform mTransform;
 			
 	void Start () {
-	 	 mTranform = transform;
+	 	 mTransform = transform;
 	}
 		
 	void Update () {
 	 
-	     mTranform.position = mTranform.parent.position + Vector3.up * 8.246965f;
-		 mTranform.rotation = Quaternion.LookRotation(-Vector3.up,mTranform.parent.forward);	
+	     mTransform.position = mTransform.parent.position + Vector3.up * 8.246965f;
+		 mTransform.rotation = Quaternion.LookRotation(-Vector3.up,mTransform.parent.forward);	
 		 
 	}
 		

@@ -275,7 +275,7 @@ public class CarCameras : MonoBehaviour
 					y0 = Input.GetAxis("Mouse Y");
 				}
 				
-				bool _rasemode = (Configuration.Mode == GameModeE.Race);
+				bool _racemode = (Configuration.Mode == GameModeE.Race);
 				
 				Vector2 pos = Input.mousePosition;
 				
@@ -294,7 +294,7 @@ public class CarCameras : MonoBehaviour
 						
 						// Outside race mode, a move counts only if one axis exceeds 0.175 and both
 						// stay under 10.
-						if(_rasemode || (!_rasemode && ((_abs_x0 > 0.175f || _abs_y0 > 0.175f) && (_abs_x0 < 10.0f && _abs_y0 < 10.0f)))){
+						if(_racemode || (!_racemode && ((_abs_x0 > 0.175f || _abs_y0 > 0.175f) && (_abs_x0 < 10.0f && _abs_y0 < 10.0f)))){
 							ChangedTime = 0.0f;
 		
 		         			x += x0 * xSpeed;
@@ -378,12 +378,12 @@ public class CarCameras : MonoBehaviour
 	/// Shifts one turn into -360..360, then clamps; for example, 370 becomes 10, while -5 is
 	/// clamped up to 8.
 	/// </summary>
-	static float ClampAngle(float yawAngle, float min, float max)
+	static float ClampAngle(float angle, float min, float max)
 	{
-		if (yawAngle < -360)
-			yawAngle += 360;
-		if (yawAngle > 360)
-			yawAngle -= 360;
-		return Mathf.Clamp(yawAngle, min, max);
+		if (angle < -360)
+			angle += 360;
+		if (angle > 360)
+			angle -= 360;
+		return Mathf.Clamp(angle, min, max);
 	}
 }

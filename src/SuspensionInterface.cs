@@ -184,13 +184,13 @@ public class SuspensionInterface : MonoBehaviour
         float mass = MassPointScrollBar.scrollValue;
         float dist = SuspDistScrollBar.scrollValue;        
         float dist_in_meters = ConvertDist( dist );
-        int mass_procent = ConvertMass( mass );
+        int mass_percent = ConvertMass( mass );
         int dist_centimeters = ConvertDistToInt( dist_in_meters );
 
         // SystemLabels[0] holds a {0} placeholder for the centimetre value.
         SuspensionDistLabel.text = ( dist_centimeters >= 0 ? "+" : string.Empty ) +
                                     string.Format( SystemLabels[ 0 ], dist_centimeters.ToString() );
-        MassPointLabel.text = ( mass_procent >= 0 ? "+" : string.Empty ) + mass_procent.ToString() + "%";
+        MassPointLabel.text = ( mass_percent >= 0 ? "+" : string.Empty ) + mass_percent.ToString() + "%";
         BoughtSuspension.SuspensionDistance = dist;
         BoughtSuspension.MassPointPercent = mass;
         ChangeSuspensionHandler.Invoke( dist, mass );
@@ -231,10 +231,10 @@ public class SuspensionInterface : MonoBehaviour
         if( OldSuspension != null )
         {
             float dist_in_m = ConvertDist( OldSuspension.SuspensionDistance );
-            int mass_proc = ConvertMass( OldSuspension.MassPointPercent );
+            int mass_percent = ConvertMass( OldSuspension.MassPointPercent );
             int dist_in_cm = ConvertDistToInt( dist_in_m );
             string new_dist_label = ( dist_in_cm >= 0 ? "+" : string.Empty ) + dist_in_cm.ToString();
-            string new_mass_label = ( mass_proc >= 0 ? "+" : string.Empty ) + mass_proc.ToString();
+            string new_mass_label = ( mass_percent >= 0 ? "+" : string.Empty ) + mass_percent.ToString();
             // SystemLabels[1] takes the height and mass texts as {0} and {1}; SystemLabels[2] is
             // shown when there is no installed suspension.
             string text = string.Format( SystemLabels[ 1 ], new_dist_label, new_mass_label );
