@@ -12,7 +12,6 @@ public class AITSensorReceiver : MonoBehaviour {
 	
 	public void OnPress () {
 		
-		string goName = gameObject.name;
-		SControl.SharedHandler(goName);
+		SControl.SharedHandler(gameObject.name);
 	}
 }

@@ -344,7 +344,6 @@ public class AIT_RenderController : MonoBehaviour
 	
 	public void SwitchNitroParticles(bool _enabled)
 	{
-			int ExhaustsCount=NitroParticles.Length;
 			for(int i=0;i<NitroParticles.Length;i++)
 			{
 				NitroParticles[i].particleEmitter.emit=_enabled;

@@ -253,7 +253,6 @@ public class AIT_VisualTuningController : MonoBehaviour
 		
 		if(_root.renderer != null) {
 			
-			string obj_name = _root.name;
 			int materials_len = _root.renderer.materials.Length;
 			// Edited in this array and written back as a whole below, so the renderer takes the
 			// changes.
@@ -651,7 +650,6 @@ public class AIT_VisualTuningController : MonoBehaviour
             _newMat.color = _c;
             // The main body gets its own copy that keeps its existing texture, while the kit
             // bodies get the untextured material.
-            Renderer _oldRenderer = BodyGO.renderer;
             Texture _oldTexture = BodyGO.renderer.material.mainTexture;
             Material _bodyMat = new Material(_newMat);
             _bodyMat.mainTexture = _oldTexture;
@@ -726,10 +724,10 @@ public class AIT_VisualTuningController : MonoBehaviour
     public void InstallNeon() {
         if (NeonParent == null) {
             NeonParent = TF.FindChild("NeonParent");
-			NeonRearPlaneRender = ((GameObject)NeonParent.FindChild("neon_plane_rear").gameObject).GetComponent<MeshRenderer>();
+			NeonRearPlaneRender = NeonParent.FindChild("neon_plane_rear").gameObject.GetComponent<MeshRenderer>();
             NeonRenders = new MeshRenderer[4];
             for (int i = 0; i < 4; i++) {
-				NeonRenders[i] = ((GameObject)NeonParent.GetChild(i).gameObject).GetComponent<MeshRenderer>();
+				NeonRenders[i] = NeonParent.GetChild(i).gameObject.GetComponent<MeshRenderer>();
             }
         }
         int _lamp_data = Configuration.CheckNeon(CarData.Name);

@@ -470,8 +470,7 @@ public class SpoilersInterfaceController : MonoBehaviour
     private float ConvertScrollValueToPercents( float _s_value )
     {
         _s_value -= 0.5f;
-        float result = _s_value * 2 * 25;
-        return result;
+        return _s_value * 2 * 25;
     }
 
     public void SpoilersSell()
@@ -510,8 +509,7 @@ public class SpoilersInterfaceController : MonoBehaviour
     public void UpdateSpSetName()
     {
         // List 0 takes its title from SystemLabels[1]; the other lists use the group's own name.
-        string name = CurrentGroupId == 0 ? SystemLabels[ 1 ] : SP_Database[ CurrentGroupId - 1 ].Name;
-        CurSetNameLabel.text = name;
+        CurSetNameLabel.text = CurrentGroupId == 0 ? SystemLabels[ 1 ] : SP_Database[ CurrentGroupId - 1 ].Name;
     }
 
     public SpoilerInfo GetCurrentSpoilerInfo()

@@ -237,8 +237,7 @@ public class SuspensionInterface : MonoBehaviour
             string new_mass_label = ( mass_percent >= 0 ? "+" : string.Empty ) + mass_percent.ToString();
             // SystemLabels[1] takes the height and mass texts as {0} and {1}; SystemLabels[2] is
             // shown when there is no installed suspension.
-            string text = string.Format( SystemLabels[ 1 ], new_dist_label, new_mass_label );
-            OldParametersLabel.text = text; 
+            OldParametersLabel.text = string.Format( SystemLabels[ 1 ], new_dist_label, new_mass_label );
         }
         else
             OldParametersLabel.text = SystemLabels[ 2 ];
