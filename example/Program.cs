@@ -7,11 +7,11 @@ using UnityEngine;
 
 public static class Program
 {
-	static void Job(int n, string title)
+	static void Job(string title)
 	{
 		Scenes.Reset();
 		Console.WriteLine();
-		Console.WriteLine("== Job " + n + ": " + title);
+		Console.WriteLine("== " + title);
 	}
 
 	static void Show(string what, object value)
@@ -21,7 +21,7 @@ public static class Program
 
 	public static void Main()
 	{
-		Job(1, "sensor buttons");
+		Job("sensor buttons");
 		TestAITSensorController sensors = Scenes.MainCamera().GetComponent<TestAITSensorController>();
 		foreach (string button in new[] { "GasPedal", "BrakePedal", "LeftSteerArrow", "RightSteerArrow", "ReloadLevel" })
 			new GameObject(button, typeof(AITSensorReceiver));
@@ -39,7 +39,7 @@ public static class Program
 		Scenes.Press("ReloadLevel");
 		Show("reload: level loaded, FPS counter on", Application.loadedLevel + ", " + GameObject.Find("Advanced FPS Counter").GetComponent<CodeStage.AdvancedFPSCounter.AFPSCounter>().enabled);
 
-		Job(2, "road fork trigger");
+		Job("road fork trigger");
 		AIT_SharedRefs car;
 		AIT_CrossroadController crossroad;
 		AIT_WayFork fork = Scenes.Fork(out car, out crossroad);
@@ -50,7 +50,7 @@ public static class Program
 		fork.gameObject.SendMessage("OnTriggerEnter", carCollider);
 		Show("across: cars in crossroad", crossroad.Cars.Count);
 
-		Job(3, "air drag");
+		Job("air drag");
 		Rigidbody moving = new GameObject("Car", typeof(Rigidbody), typeof(CarDynamics), typeof(AerodynamicResistance)).GetComponent<Rigidbody>();
 		moving.velocity = new Vector3(10, 0, 0);
 		Engine.Step(0.02f);
@@ -59,7 +59,7 @@ public static class Program
 		Engine.Step(0.02f);
 		Show("drag at rest", moving.GetComponent<AerodynamicResistance>().dragForce);
 
-		Job(4, "axis car controller");
+		Job("axis car controller");
 		AxisCarController axis = new GameObject("Car", typeof(Drivetrain), typeof(AxisCarController)).GetComponent<AxisCarController>();
 		Input.Axes["Horizontal"] = -1;
 		Input.Axes["Throttle"] = 1;
@@ -73,7 +73,7 @@ public static class Program
 		Engine.Step(0.02f);
 		Show("gear after ShiftDown", axis.drivetrain.gear);
 
-		Job(5, "blob shadow");
+		Job("blob shadow");
 		GameObject parent = new GameObject("Car");
 		Scenes.Child(parent.transform, "Blob", Vector3.zero, typeof(BlobShadowController));
 		parent.transform.position = new Vector3(5, 1, 2);
@@ -82,7 +82,7 @@ public static class Program
 		Transform blob = parent.transform.FindChild("Blob");
 		Show("blob position, forward, up", blob.position + ", " + blob.forward + ", " + blob.up);
 
-		Job(6, "car cameras");
+		Job("car cameras");
 		AIT_SharedRefs[] cars = Scenes.PlayerAndRival();
 		CarCameras cams = GameObject.Find("Main Camera").GetComponent<CarCameras>();
 		Transform camTF = cams.transform;
@@ -124,7 +124,7 @@ public static class Program
 		Engine.Step(0.02f);
 		Show("player turned 30: yaw, FL tire shown", cams.yawAngle + ", " + cars[0].RenderC.RecursiveFindTransform("TireFL").gameObject.activeSelf);
 
-		Job(7, "steer trigger");
+		Job("steer trigger");
 		car = Scenes.Car("Player", false, Vector3.zero);
 		SteerTrigger steer = new GameObject("SteerZone", typeof(BoxCollider), typeof(SteerTrigger)).GetComponent<SteerTrigger>();
 		steer.SteerCurve = new AnimationCurve();
@@ -133,7 +133,7 @@ public static class Program
 
 		foreach (GameModeE mode in new[] { GameModeE.Race, GameModeE.Studio })
 		{
-			Job(8, "blobs, lights and sound, " + mode + " mode");
+			Job("blobs, lights and sound, " + mode + " mode");
 			Configuration.Mode = mode;
 			car = Scenes.Car("Rival", true, Vector3.zero);
 			SoundController sound = car.gameObject.AddComponent<SoundController>();
@@ -148,30 +148,30 @@ public static class Program
 			Show("engine sound, pitch, rival level", sound.engineThrottle.name + ", " + sound.engineThrottlePitchFactor + ", " + sound.SoundLevel);
 		}
 
-		Job(9, "test scene loader");
+		Job("test scene loader");
 		new GameObject("Loader", typeof(TestLoadScene));
 		Scenes.Steps(99, 0.1f);
 		Show("level after 9.9 s", Application.loadedLevel);
 		Scenes.Steps(2, 0.1f);
 		Show("level after 10.1 s", Application.loadedLevel);
 
-		Job(10, "slider release");
+		Job("slider release");
 		new GameObject("Slider", typeof(UISliderEventReceiver)).SendMessage("OnRelease");
 
-		Job(11, "spoiler row release");
+		Job("spoiler row release");
 		GarageInterfaceController garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSpoilers");
 		garage.Spoilers.ListGrid.transform.GetChild(2).FindChild("Background").gameObject.SendMessage("ReleaseItem");
 		Show("row 3 colour, spoiler mounted", garage.Spoilers.ListGrid.transform.GetChild(2).FindChild("Background").GetComponent<UISprite>().color + ", " + garage.Car.VisTunC.RecursiveFindTransform("sp3(Clone)"));
 
-		Job(12, "suspension scroll forwards");
+		Job("suspension scroll forwards");
 		garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSuspension");
 		garage.Suspension.SuspDistScrollBar.scrollValue = 1;
 		garage.Suspension.SuspDistScrollBar.gameObject.SendMessage("OnDrag");
 		Show("bar at 1 after drag: label", garage.Suspension.SuspensionDistLabel.text);
 
-		Job(13, "suspension arrows");
+		Job("suspension arrows");
 		garage = Scenes.GarageScene();
 		garage.gameObject.SendMessage("ShowSuspension");
 		foreach (string arrow in new[] { "ArrowLeft", "ArrowLeftDist", "ArrowRight", "ArrowRightDist" })
@@ -182,7 +182,7 @@ public static class Program
 			Show(arrow + " held 1 s: distance, mass", garage.Suspension.SuspensionDistLabel.text + ", " + garage.Suspension.MassPointLabel.text);
 		}
 
-		Job(14, "spoiler shop");
+		Job("spoiler shop");
 		garage = Scenes.GarageScene();
 		SpoilersInterfaceController shop = garage.Spoilers;
 		garage.gameObject.SendMessage("ShowSpoilers");
@@ -223,7 +223,7 @@ public static class Program
 		Show("unload: rows, root shown, panel stretched", shop.ListGrid.transform.childCount + ", " + shop.Root.activeSelf + ", " + garage.PanelStretched);
 		Show("spoiler models on the car", CountNamed(garage.Car.transform, "(Clone)", "sp"));
 
-		Job(15, "suspension screen");
+		Job("suspension screen");
 		garage = Scenes.GarageScene();
 		SuspensionInterface susp = garage.Suspension;
 		garage.gameObject.SendMessage("ShowSuspension");
@@ -248,7 +248,7 @@ public static class Program
 
 		foreach (int quality in new[] { 0, 3 })
 		{
-			Job(16, "render controller at quality " + quality);
+			Job("render controller at quality " + quality);
 			Configuration.Data.GraphicsQualityLevel = quality;
 			cars = Scenes.PlayerAndRival();
 			AIT_RenderController render = cars[0].RenderC;
@@ -306,7 +306,7 @@ public static class Program
 
 		foreach (bool restart in new[] { false, true })
 		{
-			Job(17, "visual tuning" + (restart ? " after a restart" : ""));
+			Job("visual tuning" + (restart ? " after a restart" : ""));
 			if (restart)
 			{
 				StaticRaceController.AfterRestart = true;

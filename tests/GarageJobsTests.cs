@@ -1,5 +1,5 @@
 /*
- * Garage jobs 10 to 15 of the example, then the rules of the spoiler shop and the suspension screen.
+ * The garage jobs of the example, then the rules of the spoiler shop and the suspension screen.
  */
 using System;
 using System.IO;
@@ -16,7 +16,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job10_SliderRelease_Logs()
+	public void SliderRelease_Logs()
 	{
 		Scenes.Reset();
 		TextWriter console = Console.Out;
@@ -28,7 +28,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job11_RowRelease_SelectsRowAndMountsSpoiler()
+	public void RowRelease_SelectsRowAndMountsSpoiler()
 	{
 		Scenes.Reset();
 		GarageInterfaceController garage = Scenes.GarageScene();
@@ -42,7 +42,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job12_ScrollDrag_UpdatesLabelAndRideHeight()
+	public void ScrollDrag_UpdatesLabelAndRideHeight()
 	{
 		Scenes.Reset();
 		GarageInterfaceController garage = Scenes.GarageScene();
@@ -54,7 +54,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job13_HeldArrows_RepeatStepsOnTheirBars()
+	public void HeldArrows_RepeatStepsOnTheirBars()
 	{
 		Scenes.Reset();
 		GarageInterfaceController garage = Scenes.GarageScene();
@@ -71,7 +71,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job14_SpoilerShop_OpenSelectBuySell()
+	public void SpoilerShop_OpenSelectBuySell()
 	{
 		Scenes.Reset();
 		GarageInterfaceController garage = Scenes.GarageScene();
@@ -94,7 +94,7 @@ public class GarageJobsTests
 	}
 
 	[Fact]
-	public void Job15_SuspensionScreen_OpenArrowsInstallStock()
+	public void SuspensionScreen_OpenArrowsInstallStock()
 	{
 		Scenes.Reset();
 		GarageInterfaceController garage = Scenes.GarageScene();

@@ -1,5 +1,5 @@
 /*
- * Tests for the race-side jobs 1-9 of the example and the rules of the scripts behind them: the
+ * Tests for the race-side jobs of the example and the rules of the scripts behind them: the
  * sensor controls, the road fork trigger, air drag and the car cameras. Each test builds its scene
  * the way example/Program.cs does, steps frames and sends the messages the engine would send.
  */
@@ -29,7 +29,7 @@ static class RaceJobsScene
 public class RaceJobsExampleTests
 {
 	[Fact]
-	public void Job1_SensorButtonsDriveAccelAndSteerAndReload()
+	public void SensorButtonsDriveAccelAndSteerAndReload()
 	{
 		Scenes.Reset();
 		Application.LoadLevel(3);
@@ -61,7 +61,7 @@ public class RaceJobsExampleTests
 	}
 
 	[Fact]
-	public void Job2_CarEnteringForkAlongJoinsCrossroadAndAcrossLeavesIt()
+	public void CarEnteringForkAlongJoinsCrossroadAndAcrossLeavesIt()
 	{
 		Scenes.Reset();
 		AIT_SharedRefs car;
@@ -78,7 +78,7 @@ public class RaceJobsExampleTests
 	}
 
 	[Fact]
-	public void Job3_AirDragPushesAgainstMovingBodyAndStopsAtRest()
+	public void AirDragPushesAgainstMovingBodyAndStopsAtRest()
 	{
 		Scenes.Reset();
 		Rigidbody body = new GameObject("Car", typeof(Rigidbody), typeof(CarDynamics), typeof(AerodynamicResistance)).GetComponent<Rigidbody>();
@@ -94,7 +94,7 @@ public class RaceJobsExampleTests
 	}
 
 	[Fact]
-	public void Job4_AxisControllerReadsAxesAndShiftsOncePerPress()
+	public void AxisControllerReadsAxesAndShiftsOncePerPress()
 	{
 		Scenes.Reset();
 		AxisCarController axis = new GameObject("Car", typeof(Drivetrain), typeof(AxisCarController)).GetComponent<AxisCarController>();
@@ -117,7 +117,7 @@ public class RaceJobsExampleTests
 	}
 
 	[Fact]
-	public void Job5_BlobShadowHangsAboveParentFacingDownAlongItsHeading()
+	public void BlobShadowHangsAboveParentFacingDownAlongItsHeading()
 	{
 		Scenes.Reset();
 		GameObject parent = new GameObject("Car");
@@ -131,7 +131,7 @@ public class RaceJobsExampleTests
 	}
 
 	[Fact]
-	public void Job6_CarCamerasChaseOrbitMountRetargetAndPassYaw()
+	public void CarCamerasChaseOrbitMountRetargetAndPassYaw()
 	{
 		Scenes.Reset();
 		AIT_SharedRefs[] cars = Scenes.PlayerAndRival();
@@ -170,7 +170,7 @@ public class RaceJobsExampleTests
 	}
 
 	[Fact]
-	public void Job7_SteerTriggerHandsItsCurveToTheCarsInput()
+	public void SteerTriggerHandsItsCurveToTheCarsInput()
 	{
 		Scenes.Reset();
 		AIT_SharedRefs car = Scenes.Car("Player", false, Vector3.zero);
@@ -183,7 +183,7 @@ public class RaceJobsExampleTests
 	[Theory]
 	[InlineData(GameModeE.Race, "FrontSpotLight(Clone)", "FrontSpotLightStudio(Clone)")]
 	[InlineData(GameModeE.Studio, "FrontSpotLightStudio(Clone)", "FrontSpotLight(Clone)")]
-	public void Job8_AddBlobsAddsShadowLightsAndQuieterRivalSound(GameModeE mode, string light, string other)
+	public void AddBlobsAddsShadowLightsAndQuieterRivalSound(GameModeE mode, string light, string other)
 	{
 		Scenes.Reset();
 		Configuration.Mode = mode;
@@ -212,7 +212,7 @@ public class RaceJobsExampleTests
 	}
 
 	[Fact]
-	public void Job9_LoaderLoadsLevelOneAfterTenSeconds()
+	public void LoaderLoadsLevelOneAfterTenSeconds()
 	{
 		Scenes.Reset();
 		Application.LoadLevel(0);

@@ -1,5 +1,5 @@
 /*
- * Render jobs 16 and 17 of the example, then the rules of the render and visual tuning controllers.
+ * The render jobs of the example, then the rules of the render and visual tuning controllers.
  */
 using System;
 using System.Linq;
@@ -29,7 +29,7 @@ public class RenderJobsTests
 	[Theory]
 	[InlineData(0, false, typeof(Cubemap))]
 	[InlineData(3, true, typeof(RenderTexture))]
-	public void Job16_RenderController_SetsUpByQuality(int quality, bool full, Type reflection)
+	public void RenderController_SetsUpByQuality(int quality, bool full, Type reflection)
 	{
 		Scenes.Reset();
 		Configuration.Data.GraphicsQualityLevel = quality;
@@ -46,7 +46,7 @@ public class RenderJobsTests
 	}
 
 	[Fact]
-	public void Job17_VisualTuning_FromSavedTuningAndRestartData()
+	public void VisualTuning_FromSavedTuningAndRestartData()
 	{
 		Scenes.Reset();
 		StaticRaceController.AfterRestart = true;
